@@ -36,7 +36,7 @@ public class LoginController : MonoBehaviour{
 
     public void Login(string username , string hashPw, bool remember = false)
     {
-        if (model.CurState == Model.State.login)
+        if (model.CurState == Model.State.Login)
         {
             Logindesc = new PHPWrapper.LoginDesc(username, hashPw);
             Logindesc.tag = remember;

@@ -39,7 +39,7 @@ public class Model : MonoBehaviour
     #region Enum
     public enum State
     {
-        login,
+        Login,
         GetFilmsByDate,
         GetFilmsByName,
         GetFilmsByRating
