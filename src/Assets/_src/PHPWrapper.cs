@@ -5,12 +5,13 @@ using System;
 
 public class PHPWrapper : MonoBehaviour {
     #region Vaiables
-    const string WWWLOGIN = "http://watchlist.example/watchlist/queries/login.php";
-    const string WWWGETFILMBYDATE = "http://watchlist.example/watchlist/queries/getFilmByDate.php";
-    const string WWWGETFILMBYNAME = "http://watchlist.example/watchlist/queries/getFilmsByName.php";
-    const string WWWGETFILMBYRATEING = "http://watchlist.example/watchlist/queries/getFilmRecommendation.php";
-    const string WWWRATEFILM = "http://watchlist.example/watchlist/queries/rateFilm.php";
-    const string WWWADDFILM = "http://watchlist.example/watchlist/queries/addFilm.php";
+    const string WWWLOGIN = "login.php";
+    const string WWWGETFILMBYDATE = "getFilmByDate.php";
+    const string WWWGETFILMBYNAME = "getFilmsByName.php";
+    const string WWWGETFILMBYRATEING = "getFilmRecommendation.php";
+    const string WWWRATEFILM = "rateFilm.php";
+    const string WWWADDFILM = "addFilm.php";
+    public string baseUrl = "http://watchlist.example/watchlist/queries/";
 
     [SerializeField] Model.User myUserData;
     public string answer = string.Empty;
@@ -257,7 +258,7 @@ public class PHPWrapper : MonoBehaviour {
         {
             form.AddField(key, fields[key]);
         }
-        WWW postRequest = new WWW(desc.link, form.data, headerId);//start the post request to the stored link
+        WWW postRequest = new WWW(baseUrl + desc.link, form.data, headerId);//start the post request to the stored link
         yield return postRequest;
         if (getSesssionCookie)
         {
