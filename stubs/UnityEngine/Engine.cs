@@ -269,7 +269,7 @@ namespace UnityEngine
         private static readonly string file = Path.Combine(AppContext.BaseDirectory, "PlayerPrefs.json");
         private static Dictionary<string, string> prefs = Load();
 
-        internal static Dictionary<string, string> Load()
+        private static Dictionary<string, string> Load()
         {
             return File.Exists(file) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(file)) : new Dictionary<string, string>();
         }
