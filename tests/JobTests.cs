@@ -152,16 +152,16 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void AddFilmRefusesNamesOfTenCharactersAndYearsOutsideTheRange()
+    public void AddFilmRefusesAnEmptyNameAndYearsOutsideTheRange()
     {
         LogIn("alice", "wonderland");
-        Do("Canvas/ByDate OnButAddFilmClicked");
-        foreach (string[] film in new[] { new[] { "Ten chars!", "2000" }, new[] { "Long enough name", "1000" }, new[] { "Long enough name", "3000" }, new[] { "Eleven char", "1001" } })
+        Do("Canvas/ByDate OnButAddFilmClicked", AddView + " Submit");
+        foreach (string[] film in new[] { new[] { "Long enough name", "1000" }, new[] { "Long enough name", "3000" }, new[] { "Up", "1001" } })
         {
             Do(AddView + "/InfFilmName text " + film[0], AddView + "/InfFilmYear text " + film[1], AddView + " Submit");
         }
         Do("Canvas/Left/GetFilmsByName OnPointerDown");
-        Assert.Equal(new[] { "Eleven char|" }, Rows());
+        Assert.Equal(new[] { "Up|" }, Rows());
     }
 
     [Fact]
@@ -218,6 +218,10 @@ public class JobTests : IDisposable
         Assert.Equal("ok;1;3", TextOf("TestCanvas/lbl_RateFilm"));
         Assert.Equal("1;Up;1;3;alice;\n", TextOf("TestCanvas/lbl_GetFilmByDate"));
         Assert.Equal("ba7816bf8f01cfea414140de5dae2223b00361a396177a9cb410ff61f20015ad", TextOf("TestCanvas/lbl_SHA"));
+        // A login that gets no answer at all ends, and shows that empty answer.
+        server.Stop();
+        Do("TestCanvas Login");
+        Assert.Equal(string.Empty, TextOf("TestCanvas/lbl_loginresult"));
     }
 
     [Fact]

@@ -11,7 +11,7 @@ public class PHPWrapper : MonoBehaviour {
     const string WWWGETFILMBYRATEING = "getFilmRecommendation.php";
     const string WWWRATEFILM = "rateFilm.php";
     const string WWWADDFILM = "addFilm.php";
-    public string baseUrl = "http://watchlist.example/watchlist/queries/";
+    public string baseUrl = "https://watchlist.example/watchlist/queries/";
 
     [SerializeField] Model.User myUserData;
     public string answer = string.Empty;
@@ -236,6 +236,7 @@ public class PHPWrapper : MonoBehaviour {
             }
             else
             {
+                data.success = true;
                 int filmId = Convert.ToInt32(answer[2]);
                 data.link = WWWRATEFILM;
                 Dictionary<string, string> fields = new Dictionary<string, string>
@@ -260,7 +261,7 @@ public class PHPWrapper : MonoBehaviour {
         }
         WWW postRequest = new WWW(baseUrl + desc.link, form.data, headerId);//start the post request to the stored link
         yield return postRequest;
-        if (getSesssionCookie)
+        if (getSesssionCookie && postRequest.responseHeaders.ContainsKey("SET-COOKIE"))
         {
             string sessionId = postRequest.responseHeaders["SET-COOKIE"].Split(';')[0];//get a sessionId to identify the post requests
             headerId.Clear();

@@ -60,7 +60,7 @@ public class AddFilmView : MonoBehaviour {
 
     public void Submit()
     {
-        if (InfFilmName.text.Length > 10 && Helper.ToInt(InfFilmYear.text) > 1000 && Helper.ToInt(InfFilmYear.text) < 3000)
+        if (InfFilmName.text.Length > 0 && Helper.ToInt(InfFilmYear.text) > 1000 && Helper.ToInt(InfFilmYear.text) < 3000)
         {
             desc = new PHPWrapper.AddFilmDesc(InfFilmName.text, InfFilmYear.text, (DropFilmMonth.value+1).ToString(), TogWithRating.isOn, DropRating.value);
             php.AsyncAddFilm(desc);
