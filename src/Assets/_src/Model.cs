@@ -81,9 +81,9 @@ public class Model : MonoBehaviour
         public override bool Equals(object obj)
         {
             if (obj == null) return false;
-            Film objAsPart = obj as Film;
-            if (objAsPart == null) return false;
-            else return Equals(objAsPart);
+            Film objAsFilm = obj as Film;
+            if (objAsFilm == null) return false;
+            else return Equals(objAsFilm);
         }
         public override int GetHashCode()
         {
