@@ -27,7 +27,7 @@ public static class ClassExtensions
 public class Helper
 {
     public static string[] Months = new string[] { "January", "February", "March", "April", "May", "June", "July", "August", "September", "October", "November", "December" };
-    public static string[] RaitMaterial = new string[] { "Diamant", "Gold", "Silber", "Bronze", "Holz"};
+    public static string[] RatingMaterial = new string[] { "Diamant", "Gold", "Silber", "Bronze", "Holz"};
 
     public static int ToInt(string s)
     {

@@ -4,11 +4,11 @@ using System.Collections.Generic;
 using System;
 
 public class PHPWrapper : MonoBehaviour {
-    #region Vaiables
+    #region Variables
     const string WWWLOGIN = "login.php";
     const string WWWGETFILMBYDATE = "getFilmByDate.php";
     const string WWWGETFILMBYNAME = "getFilmsByName.php";
-    const string WWWGETFILMBYRATEING = "getFilmRecommendation.php";
+    const string WWWGETFILMBYRATING = "getFilmRecommendation.php";
     const string WWWRATEFILM = "rateFilm.php";
     const string WWWADDFILM = "addFilm.php";
     public string baseUrl = "https://watchlist.example/watchlist/queries/";
@@ -87,10 +87,10 @@ public class PHPWrapper : MonoBehaviour {
             {"year",data.year },
             {"month",data.month }
         };
-        StartCoroutine(AsyncPostRequest(data, fields, GetFilmyByDateCallBack));
+        StartCoroutine(AsyncPostRequest(data, fields, GetFilmByDateCallBack));
     }
 
-    IEnumerator GetFilmyByDateCallBack(GetFilmByDateDesc data)
+    IEnumerator GetFilmByDateCallBack(GetFilmByDateDesc data)
     {
         data.films = new List<Model.Film>();
         string[] lines = data.text.Split('\n');
@@ -127,10 +127,10 @@ public class PHPWrapper : MonoBehaviour {
         {
             {"name",data.name }
         };
-        StartCoroutine(AsyncPostRequest(data, fields, GetFilmyByNameCallBack));
+        StartCoroutine(AsyncPostRequest(data, fields, GetFilmByNameCallBack));
     }
 
-    IEnumerator GetFilmyByNameCallBack(GetFilmByNameDesc data)
+    IEnumerator GetFilmByNameCallBack(GetFilmByNameDesc data)
     {
         data.films = new List<Model.Film>();
         string[] lines = data.text.Split('\n');
@@ -162,15 +162,15 @@ public class PHPWrapper : MonoBehaviour {
 
     public void AsyncGetFilmByRating(GetFilmByRatingDesc data)
     {
-        data.link = WWWGETFILMBYRATEING;
+        data.link = WWWGETFILMBYRATING;
         Dictionary<string, string> fields = new Dictionary<string, string>
         {
             {string.Empty,string.Empty }
         };
-        StartCoroutine(AsyncPostRequest(data, fields, GetFilmyByRatingCallBack));
+        StartCoroutine(AsyncPostRequest(data, fields, GetFilmByRatingCallBack));
     }
 
-    IEnumerator GetFilmyByRatingCallBack(GetFilmByRatingDesc data)
+    IEnumerator GetFilmByRatingCallBack(GetFilmByRatingDesc data)
     {
         data.films = new List<Model.Film>();
         string[] lines = data.text.Split('\n');
@@ -252,7 +252,7 @@ public class PHPWrapper : MonoBehaviour {
     #endregion
 
     #region Helper
-    IEnumerator AsyncPostRequest<T>(T desc, Dictionary<string, string> fields, Func<T, IEnumerator> callBack = null, bool getSesssionCookie = false) where T : PhpAsyncDesc
+    IEnumerator AsyncPostRequest<T>(T desc, Dictionary<string, string> fields, Func<T, IEnumerator> callBack = null, bool getSessionCookie = false) where T : PhpAsyncDesc
     {
         WWWForm form = new WWWForm();//construct a form that will be send in the post request
         foreach (string key in fields.Keys)
@@ -261,7 +261,7 @@ public class PHPWrapper : MonoBehaviour {
         }
         WWW postRequest = new WWW(baseUrl + desc.link, form.data, headerId);//start the post request to the stored link
         yield return postRequest;
-        if (getSesssionCookie && postRequest.responseHeaders.ContainsKey("SET-COOKIE"))
+        if (getSessionCookie && postRequest.responseHeaders.ContainsKey("SET-COOKIE"))
         {
             string sessionId = postRequest.responseHeaders["SET-COOKIE"].Split(';')[0];//get a sessionId to identify the post requests
             headerId.Clear();

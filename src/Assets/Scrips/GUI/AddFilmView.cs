@@ -24,7 +24,7 @@ public class AddFilmView : MonoBehaviour {
     private RectTransform targetPos;
 
     public float smoothSpeed = 3;
-    private Vector3 velovity = Vector3.zero;
+    private Vector3 velocity = Vector3.zero;
 
     [ContextMenu("Show")]
     public void Show()
@@ -37,7 +37,7 @@ public class AddFilmView : MonoBehaviour {
         if (!isShowing)
         {
             isShowing = true;
-            velovity = Vector3.zero;
+            velocity = Vector3.zero;
             windowPos.position = start.position;
             targetPos = show;
 
@@ -80,7 +80,7 @@ public class AddFilmView : MonoBehaviour {
         DropFilmMonth.options = lDrop;
 
         lDrop = new List<Dropdown.OptionData>();
-        foreach (string drop in Helper.RaitMaterial)
+        foreach (string drop in Helper.RatingMaterial)
         {
             lDrop.Add(new Dropdown.OptionData(drop));
         }
@@ -92,7 +92,7 @@ public class AddFilmView : MonoBehaviour {
     {
         if (targetPos != null)
         {
-            windowPos.position = Vector3.SmoothDamp(windowPos.position, targetPos.position, ref velovity, smoothSpeed);
+            windowPos.position = Vector3.SmoothDamp(windowPos.position, targetPos.position, ref velocity, smoothSpeed);
         }
 
         if (desc != null)

@@ -68,7 +68,7 @@ public class ContentFilms : MonoBehaviour {
         ContentElements.Clear();
 
         List<Dropdown.OptionData> options = new List<Dropdown.OptionData>();
-        foreach (string s in Helper.RaitMaterial)
+        foreach (string s in Helper.RatingMaterial)
         {
             options.Add(new Dropdown.OptionData(s));
         }
@@ -81,7 +81,7 @@ public class ContentFilms : MonoBehaviour {
             RatingText.text = string.Empty;
             foreach (Model.FilmRating filmRating in film.filmRatings)
             {
-                RatingText.text += "      " + filmRating.username + ": " + Helper.RaitMaterial[filmRating.value];
+                RatingText.text += "      " + filmRating.username + ": " + Helper.RatingMaterial[filmRating.value];
                 if (filmRating.username == php.GetMyName())
                 {
                     value = filmRating.value;

@@ -17,7 +17,7 @@ public class FilmByDate : MonoBehaviour {
     {
         controller = FindObjectOfType<FilmByDateController>();
         model = FindObjectOfType<Model>();
-        model.FilmsByDateChanged += OnListGetFilmsByDateChnaged;
+        model.FilmsByDateChanged += OnListGetFilmsByDateChanged;
         model.StateChanged += OnStateChanged;
 
         InfYear.text = DateTime.Now.Year.ToString();
@@ -62,14 +62,14 @@ public class FilmByDate : MonoBehaviour {
         }
     }
 
-    public void OnListGetFilmsByDateChnaged()
+    public void OnListGetFilmsByDateChanged()
     {
         Debug.Log("films: " + model.FilmsByDate.Count);
     }
 
     private void OnDestroy()
     {
-        model.FilmsByDateChanged -= OnListGetFilmsByDateChnaged;
+        model.FilmsByDateChanged -= OnListGetFilmsByDateChanged;
         model.StateChanged -= OnStateChanged;
     }
 
