@@ -100,7 +100,7 @@ public class UIDebug : MonoBehaviour
     }
 
     [ContextMenu("Delete Setting")]
-    public void voidDeleteSettings()
+    public void DeleteSettings()
     {
         PlayerPrefs.DeleteAll();
     }

@@ -61,9 +61,9 @@ public class ContentFilms : MonoBehaviour {
             Destroy(rectT.gameObject);
         }
         destroyOnDestroy.Clear();
-        foreach (RectTransform list in ContentElements)
+        foreach (RectTransform element in ContentElements)
         {
-            Destroy(list.gameObject);
+            Destroy(element.gameObject);
         }
         ContentElements.Clear();
 

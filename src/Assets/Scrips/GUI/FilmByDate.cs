@@ -39,12 +39,12 @@ public class FilmByDate : MonoBehaviour {
 
     }
 
-    public void OnDateChanged(string ka)
+    public void OnDateChanged(string value)
     {
         OnStateChanged();
     }
 
-    public void OnDateChanged(int ka)
+    public void OnDateChanged(int value)
     {
         OnStateChanged();
     }
