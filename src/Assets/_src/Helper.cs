@@ -16,11 +16,11 @@ public static class ClassExtensions
     }
     public static Vector2 NewX(this Vector2 obj, float val)
     {
-        return new Vector3(val, obj.y);
+        return new Vector2(val, obj.y);
     }
     public static Vector2 NewY(this Vector2 obj, float val)
     {
-        return new Vector3(obj.x, val);
+        return new Vector2(obj.x, val);
     }
 }
 

@@ -40,7 +40,7 @@ public class LeftGui : MonoBehaviour {
     }
 	
 	void Update () {
-        Vector2 anchoredPosition = Vector3.zero;
+        Vector2 anchoredPosition = Vector2.zero;
         foreach (Child child in children)
         {
 
